@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class FREEPAIDObject : MonoBehaviour
+{
+	public FREEPAIDObject.FREEPAID AppearIn;
+	
+	/// <summary>
+	/// FREEOnly objects are always disabled, so this build behaves as the paid version.
+	/// </summary>
+	private void Awake()
+	{
+		if (AppearIn == FREEPAID.FREEOnly)
+		{
+			gameObject.SetActive(false);
+		}
+	}
+	
+	public enum FREEPAID
+	{
+		PAIDOnly,
+		FREEOnly
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class UrlButton : MonoBehaviour
+{
+
+    public string[] Url;
+
+    /// <summary>
+    /// Opens every configured address in order, not only the first.
+    /// </summary>
+    public void OpenBrowser()
+    {
+        foreach (var VARIABLE in Url)
+        {
+            Application.OpenURL (VARIABLE);
+        }
+    }
+}
