@@ -1,0 +1,5 @@
+public enum CauseOfDeath
+{
+    Insane,
+    Slender
+}
