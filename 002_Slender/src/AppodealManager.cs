@@ -12,6 +12,9 @@ public class AppodealManager : MonoBehaviour, IVideoAdListener
 
 	void Awake()
 	{
+		instance = this;
+		Appodeal.initialize(appodeal_app_key, Appodeal.VIDEO);
+		Appodeal.setVideoCallbacks(this);
 	}
 
 	// starts ad video show

@@ -49,6 +49,7 @@ public class ComicsController : MonoBehaviour
         }
         StartCoroutine(LoadMenu());
         StartCoroutine(CheckLoadProgress());
+        SwitchScreens();
         if (Application.isEditor)
         {
             _billingReady = true;

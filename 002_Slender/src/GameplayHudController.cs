@@ -35,6 +35,7 @@ public class GameplayHudController : MonoBehaviour
         AI = FindObjectOfType<SlenderAI>();
         KeyCountLabel = KeyCountGo.GetComponent<UILabel>();
         _player = FindObjectOfType<PlayerScript>();
+        FindObjectOfType<ItemManager>().OnGeneratedAll += Init;
         KeyCountLabel.text = string.Empty;
         KeyCountLabel.ProcessText();
     }

@@ -15,6 +15,7 @@ public class GameplayMenuControl : MainMenuControl
         MS = FindObjectOfType<LvlMainScript>();
         State = MainMenuState.GUI;
         player.StartCoroutine(player.ConsumeHp());
+        player.StartCoroutine(player.GGPhrases());
         HUD.StartCoroutine(HUD.LowHPFlash());
 
         if (FindObjectOfType<TutorialController>().State != TutorialController.TutorialState.ShowComleted)

@@ -62,9 +62,8 @@ public class ItemManager : MonoBehaviour
             return;
         }
 
-        // The key count passed here is always 5, not KeyCount, and SpawnedKeys is raised only
-        // once.
-        GenerateItems(KPoints, Keys, 5, KeyRange,typeof(KeyScript));
+        // SpawnedKeys is raised only once.
+        GenerateItems(KPoints, Keys, KeyCount, KeyRange,typeof(KeyScript));
         SpawnedKeys++;
         GenerateItems(HPoints, Heals, HealCount, HealRange,typeof(HealScript));
         GenerateCollectionItem(CPoints);

@@ -131,27 +131,30 @@ public static class SaveManager
     }
 
     /// <summary>
-    /// Raises OnCollectionItemSaved with false for a null or already collected item; throws if no
-    /// handler is subscribed.
+    /// Raises OnCollectionItemSaved, when it has a subscriber, with false for a null or already
+    /// collected item.
     /// </summary>
     public static void AddItem(CollectItemScript item)
     {
         if (item == null)
         {
-            OnCollectionItemSaved(false);
+            if (OnCollectionItemSaved != null)
+                OnCollectionItemSaved(false);
             return;
         }
 
         if (CollectedItems.Any(pair => pair.Key == item.ItemId))
         {
-            OnCollectionItemSaved(false);
+            if (OnCollectionItemSaved != null)
+                OnCollectionItemSaved(false);
         }
         else
         {
             // New items are stored with false as their value.
             CollectedItems.Add(item.ItemId, false);
             Save();
-            OnCollectionItemSaved(true);
+            if (OnCollectionItemSaved != null)
+                OnCollectionItemSaved(true);
         }
     }
 }
