@@ -40,6 +40,7 @@ namespace UnityEngine
             var root = original is GameObject g ? g : ((Component)(Object)original).gameObject;
             var map = new Dictionary<Object, Object>();
             var copy = Host.Building(() => CopyTree(root, null, map));
+            copy.name = root.name + "(Clone)";
             foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)).ToList())
                 CopyFields((Component)pair.Key, (Component)pair.Value, map);
             Host.Wake(copy);
