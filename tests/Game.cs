@@ -12,13 +12,13 @@ using Object = UnityEngine.Object;
 static class Game
 {
     public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "slender-tests-" + Environment.ProcessId);
-    public static readonly Driver Driver = new Driver(_ => { });
+    public static readonly Driver Driver = new Driver(s => { if (Environment.GetEnvironmentVariable("TEST_LOG") == "1") Console.WriteLine(s); });
 
     [ModuleInitializer]
     internal static void Setup()
     {
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", DataPath);
-        Host.Output = null;
+        if (Environment.GetEnvironmentVariable("TEST_LOG") != "1") Host.Output = null;
         Scenes.Register();
     }
 
