@@ -255,6 +255,7 @@ public static class Scenes
     static ItemPoint ItemPoint(GameObject parent, float x, float z, bool heals = false, bool collectItems = false)
     {
         var point = Add<ItemPoint>(Go("ItemPoint", parent, x, 0.5f, z));
+        point.Keys = !heals && !collectItems;
         point.Heals = heals;
         point.CollectItems = collectItems;
         return point;

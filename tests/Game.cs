@@ -31,6 +31,9 @@ static class Game
         Host.Reset();
         SaveManager.TutorialCompleted = tutorialCompleted;
         SaveManager.Rated = true;
+        SaveManager.VolumeSfx = 1f;
+        SaveManager.VolumeMusic = 0.5f;
+        SaveManager.Sensitivity = 0.8f;
         SaveManager.CollectedItems.Clear();
         SaveManager.Save();
         Host.LoadNow(scene);

@@ -5,9 +5,12 @@ using Xunit;
 public class MenuTests
 {
     /// <summary>The main menu on its main screen (a second visit opens on the level select).</summary>
-    internal static void Menu(string language = "English")
+    internal static void Menu(string language = "English", float sfx = 1f, float music = 0.5f, float sensitivity = 0.8f)
     {
         Game.Start("MainMenu", language: language);
+        SaveManager.VolumeSfx = sfx;
+        SaveManager.VolumeMusic = music;
+        SaveManager.Sensitivity = sensitivity;
         Host.Run(1.5f);
         if (Game.Active("LevelSelect")) Game.Do("key Escape", "wait 1");
     }
@@ -89,10 +92,7 @@ public class SettingsTests
     [Fact]
     public void ApplyStoresTheSlidersAndCancelRestoresThem()
     {
-        SaveManager.VolumeSfx = 0.6f;
-        SaveManager.VolumeMusic = 0.4f;
-        SaveManager.Sensitivity = 0.55f;
-        MenuTests.Menu();
+        MenuTests.Menu(sfx: 0.6f, music: 0.4f, sensitivity: 0.55f);
         Game.Do("click SettingsButton", "wait 1");
         Assert.Equal(0.6f, Slider("SfxSlider"), 3);
         Assert.Equal(0.4f, Slider("MusicSlider"), 3);
