@@ -293,7 +293,7 @@ public static class Scenes
         Catalogue();
         Add<GraphNodeManager>(Go("Level Generator"));
         var astar = Add<AstarPath>(Go("A*"));
-        astar.maxDistance = 2.9f;
+        astar.maxDistance = 2.2f;
         astar.mask = 1 << WallLayer;
 
         var walls = Go("Walls");
@@ -314,8 +314,8 @@ public static class Scenes
                 if (node != other) node.LinkedNodes.Add(other);
 
         var waypoints = Go("Waypoints");
-        for (int x = 1; x < 12; x += 2)
-            for (int z = 1; z < 12; z += 2)
+        for (float x = 0.75f; x < 12; x += 1.5f)
+            for (float z = 0.75f; z < 12; z += 1.5f)
                 Waypoint("WayPoint", waypoints, x, z);
 
         var itemManager = Add<ItemManager>(Go("Item Manager"));
@@ -471,7 +471,7 @@ public static class Scenes
         controller.BobbingDelta = 0.015f;
         controller.BobbingPeriod = 0.17f;
 
-        var slenderGo = Go("Slender", null, 9, 0.3f, 9);
+        var slenderGo = Go("Slender", null, 9.75f, 0.3f, 9.75f);
         Add<Seeker>(slenderGo);
         var ai = Add<SlenderAI>(slenderGo);
         ai.PlayerCamera = playerCamera;

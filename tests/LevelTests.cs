@@ -39,8 +39,8 @@ public class LevelGenerationTests
         Assert.True(Game.Active("ItemFrame"));
         Assert.False(Game.Active("KeyIcon"));
 
-        var path = Game.Find<Seeker>().StartPath(new Vector3(1, 0.3f, 1), new Vector3(11, 0.3f, 11));
-        Assert.Equal(new Vector3(11, 0.3f, 11), path.vectorPath.Last());
+        var path = Game.Find<Seeker>().StartPath(new Vector3(0.75f, 0.3f, 0.75f), new Vector3(11.25f, 0.3f, 11.25f));
+        Assert.Equal(new Vector3(11.25f, 0.3f, 11.25f), path.vectorPath.Last());
         var waypoints = GameObject.FindGameObjectsWithTag("Waypoint");
         Assert.All(path.vectorPath, p => Assert.Contains(waypoints, w => w.transform.position == p));
     }
