@@ -59,12 +59,13 @@ static class Game
 
     public static string Label(string name) => Object.FindObjectsOfType<UILabel>().First(l => l.name == name).text;
 
-    /// <summary>Puts the player a step from the target, facing it, and taps it on the screen.</summary>
+    /// <summary>Puts the player a step from the target toward its room's middle, facing it, and taps it on the screen.</summary>
     public static void TapFrom(Vector3 target, float distance)
     {
         var player = Find<PlayerScript>();
         var flat = new Vector3(target.x, player.transform.position.y, target.z);
-        var from = flat + (player.transform.position - flat).normalized * distance;
+        var middle = new Vector3(target.x < 6 ? 3 : 9, flat.y, target.z < 6 ? 3 : 9);
+        var from = flat + (middle - flat).normalized * distance;
         player.transform.position = from;
         player.transform.rotation = Quaternion.Euler(0, Quaternion.LookRotation(flat - from).eulerAngles.y, 0);
         var eye = Camera.main.transform.position;
