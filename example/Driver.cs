@@ -92,7 +92,7 @@ public class Driver
             {
                 var p = cam.WorldToScreenPoint(c.transform.position);
                 if (p.z > 0 && p.x >= 0 && p.y >= 0 && p.x <= UnityEngine.Screen.width && p.y <= UnityEngine.Screen.height)
-                    _print("in view " + c.name + " at " + ((int)p.x) + " " + ((int)p.y) + ", " + p.z.ToString("F1", CultureInfo.InvariantCulture) + " away");
+                    _print("in view " + c.name + " at " + ((int)p.x) + " " + ((int)p.y) + ", " + p.z.ToString("F1", CultureInfo.InvariantCulture) + " away, standing at " + c.transform.position);
             }
             else if (c is AudioSource source && source.isPlaying) _print("playing " + source.clip.name + " on " + Path(c.transform));
         }
