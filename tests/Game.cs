@@ -18,6 +18,7 @@ static class Game
     internal static void Setup()
     {
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", DataPath);
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => { try { Directory.Delete(DataPath, true); } catch (IOException) { } };
         if (Environment.GetEnvironmentVariable("TEST_LOG") != "1") Host.Output = null;
         Scenes.Register();
     }
