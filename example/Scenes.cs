@@ -112,6 +112,27 @@ public static class Scenes
         };
     }
 
+    /// <summary>The settings screen's sliders, Apply and Cancel, both going back to the main screen.</summary>
+    static void Settings(MainMenuControl menu, MainScript main)
+    {
+        main.VolumeSliderSFX = Slider("SfxSlider", menu.SettingsGo);
+        main.VolumeSliderMusic = Slider("MusicSlider", menu.SettingsGo);
+        main.SensSlider = Slider("SensitivitySlider", menu.SettingsGo);
+        var apply = Nav<ApplyButtonScript>("Apply", menu.SettingsGo, MainMenuState.MainScreen);
+        OnClick(apply, apply.Apply);
+        var cancel = menu.SettingsCancelButton = Nav<CancelButtonScript>("Cancel", menu.SettingsGo, MainMenuState.MainScreen);
+        OnClick(cancel, cancel.Cancel);
+    }
+
+    /// <summary>A rate button: marks the game rated and opens the store page, then runs the given actions.</summary>
+    static void RateButton(GameObject parent, params Action[] then)
+    {
+        var rate = Add<AdvertismentButton>(Button("RateButton", parent, then));
+        rate.RateButton = true;
+        rate.AndroidAdvURL = "https://example.com/rate";
+        OnClick(rate, rate.OpenUrl);
+    }
+
     static void MenuButton(GameObject parent)
     {
         var lvl = Add<LvlButtonScript>(Button("MenuButton", parent));
@@ -170,10 +191,7 @@ public static class Scenes
         Nav<GUIButtonScript>("CollectionButton", main, MainMenuState.ItemCollection);
         Nav<GUIButtonScript>("CreditsButton", main, MainMenuState.Credits);
         Nav<GUIButtonScript>("MoreGamesButton", main, MainMenuState.MoreSlender);
-        var rate = Add<AdvertismentButton>(Button("RateButton", main));
-        rate.RateButton = true;
-        rate.AndroidAdvURL = "https://example.com/rate";
-        OnClick(rate, rate.OpenUrl);
+        RateButton(main);
         var link = Add<UrlButton>(Button("LinkButton", main));
         link.Url = new[] { "https://example.com/community" };
         OnClick(link, link.OpenBrowser);
@@ -195,13 +213,7 @@ public static class Scenes
 
         var mainScript = Add<MainScript>(Go("Main"));
         Label("SettingsTitle", menu.SettingsGo, "Menu_Settings");
-        mainScript.VolumeSliderSFX = Slider("SfxSlider", menu.SettingsGo);
-        mainScript.VolumeSliderMusic = Slider("MusicSlider", menu.SettingsGo);
-        mainScript.SensSlider = Slider("SensitivitySlider", menu.SettingsGo);
-        var apply = Nav<ApplyButtonScript>("Apply", menu.SettingsGo, MainMenuState.MainScreen);
-        OnClick(apply, apply.Apply);
-        var cancel = menu.SettingsCancelButton = Nav<CancelButtonScript>("Cancel", menu.SettingsGo, MainMenuState.MainScreen);
-        OnClick(cancel, cancel.Cancel);
+        Settings(menu, mainScript);
 
         var level = Add<LvlButtonScript>(Button("Level1", menu.LevelSelectGo));
         level.SceneName = "Antehall Scene";
@@ -390,15 +402,9 @@ public static class Scenes
         Nav<GUIButtonScript>("SettingsButton", pauseMenu, MainMenuState.Settings);
         MenuButton(pauseMenu);
 
-        var settings = menu.SettingsGo = Panel("Settings", root, false);
+        menu.SettingsGo = Panel("Settings", root, false);
         var lvlMain = Add<LvlMainScript>(Go("LvlMain"));
-        lvlMain.VolumeSliderSFX = Slider("SfxSlider", settings);
-        lvlMain.VolumeSliderMusic = Slider("MusicSlider", settings);
-        lvlMain.SensSlider = Slider("SensitivitySlider", settings);
-        var apply = Nav<ApplyButtonScript>("Apply", settings, MainMenuState.MainScreen);
-        OnClick(apply, apply.Apply);
-        var cancel = menu.SettingsCancelButton = Nav<CancelButtonScript>("Cancel", settings, MainMenuState.MainScreen);
-        OnClick(cancel, cancel.Cancel);
+        Settings(menu, lvlMain);
 
         var loseGo = menu.LoseScreenGo = Panel("LoseScreen", root, false);
         var lose = Add<LoseScreenController>(loseGo);
@@ -427,10 +433,7 @@ public static class Scenes
 
         var rateGo = menu.RateGo = Panel("Rate", root, false);
         Label("RateQuestion", rateGo, "Rate_Question");
-        var rate = Add<AdvertismentButton>(Button("RateButton", rateGo, menu.ShowScreen));
-        rate.RateButton = true;
-        rate.AndroidAdvURL = "https://example.com/rate";
-        OnClick(rate, rate.OpenUrl);
+        RateButton(rateGo, menu.ShowScreen);
         Button("NoThanks", rateGo, menu.ShowScreen);
 
         var tutorialGo = Go("Tutorial");

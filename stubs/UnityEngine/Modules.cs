@@ -16,8 +16,8 @@ namespace UnityEngine
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera");
 
         // Half extents of the view at distance 1 (perspective) or in all (orthographic).
-        float HalfY => orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-        float HalfX => HalfY * aspect;
+        internal float HalfY => orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+        internal float HalfX => HalfY * aspect;
 
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
@@ -46,8 +46,7 @@ namespace UnityEngine
         public static Plane[] CalculateFrustumPlanes(Camera cam)
         {
             var t = cam.transform;
-            float hx = cam.orthographic ? cam.orthographicSize * cam.aspect : Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad) * cam.aspect;
-            float hy = cam.orthographic ? cam.orthographicSize : Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float hx = cam.HalfX, hy = cam.HalfY;
             Plane P(Vector3 n, Vector3 point) => new Plane(t.rotation * n, t.position + t.rotation * point);
             if (cam.orthographic)
                 return new[]
