@@ -76,7 +76,7 @@ public class Driver
 
     public static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
-    /// <summary>What the screen shows: the camera, the widgets, the items and stalker in view, the sounds playing.</summary>
+    /// <summary>What the screen shows: the camera, the widgets, the items and stalker in view, the sounds, animations, moving bodies and particles playing.</summary>
     public void Screen()
     {
         var cam = Camera.main;
@@ -95,6 +95,9 @@ public class Driver
                     _print("in view " + c.name + " at " + ((int)p.x) + " " + ((int)p.y) + ", " + p.z.ToString("F1", CultureInfo.InvariantCulture) + " away, standing at " + c.transform.position);
             }
             else if (c is AudioSource source && source.isPlaying) _print("playing " + source.clip.name + " on " + Path(c.transform));
+            else if (c is Animation animation && animation.isPlaying) _print("animating " + Path(c.transform));
+            else if (c is Rigidbody body && !body.isKinematic && body.velocity != Vector3.zero) _print("moving " + Path(c.transform) + " at " + c.transform.position);
+            else if (c is ParticleSystem particles && particles.isPlaying && particles.enableEmission) _print("particles on " + Path(c.transform));
         }
     }
 }

@@ -506,7 +506,7 @@ public static class Scenes
         ai.LeftFinger2 = Go("LeftFinger2", deathScene, -0.3f, 1.5f, 0.4f).transform;
         ai.RightFinger2 = Go("RightFinger2", deathScene, 0.3f, 1.5f, 0.4f).transform;
         var particles = Go("Particles", slenderGo);
-        Add<ParticleSystem>(particles);
+        Add<ParticleSystem>(particles).Play();
         Add<ParticlesSlender>(particles);
 
         var fallingBox = Go("FallingBox", null, 3, 2.5f, 5);

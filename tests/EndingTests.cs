@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -59,7 +60,7 @@ public class ScareTests
         var scare = Object.FindObjectsOfType<Screamer>().First(s => s.Type == Screamer.EScreamerType.Faller);
         Game.Do("wait 5.5", "drag 200 200 200 400 0.4");
         Assert.Equal(0, scare.Times);
-        Assert.NotEqual(Vector3.zero, box.GetComponent<Rigidbody>().velocity);
+        Assert.Contains(Screen(), l => l.StartsWith("moving FallingBox"));
         var fallen = box.transform.position;
         Game.Do("wait 1");
         Assert.True(box.transform.position.y < fallen.y - 2);
@@ -67,6 +68,19 @@ public class ScareTests
         box.GetComponent<Rigidbody>().velocity = Vector3.zero;
         Game.Do("drag 200 400 200 200 1", "drag 200 200 200 400 1");
         Assert.Equal(Vector3.zero, box.GetComponent<Rigidbody>().velocity);
+
+        var player = Game.Find<PlayerScript>().transform;
+        player.position = new Vector3(8, 1, 3.4f);
+        player.rotation = Quaternion.identity;
+        Game.Do("drag 200 400 200 200 0.3");
+        Assert.Contains("animating Mannequin", Screen());
+    }
+
+    static List<string> Screen()
+    {
+        var shown = new List<string>();
+        new Driver(shown.Add).Screen();
+        return shown;
     }
 }
 

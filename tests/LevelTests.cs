@@ -9,7 +9,8 @@ public class LevelGenerationTests
     [Fact]
     public void DoorwaysAreCutWhileEveryRoomStaysReachableAndItemsAreSpread()
     {
-        Game.Level();
+        // A layout with a closed door: a third of layouts close none.
+        do Game.Level(); while (Resources.Doors.All(d => d.Linked));
         var nodes = Object.FindObjectsOfType<GraphNode>();
         Assert.True(Game.Find<GraphNodeManager>().CheckGraphConnectivity());
         Assert.Equal(8, nodes.Sum(n => n.LinkedNodes.Count));
@@ -38,6 +39,19 @@ public class LevelGenerationTests
         Assert.Contains(CollectionManagerBase.Items, i => i.ItemId == Game.Find<CollectItemScript>().ItemId);
         Assert.True(Game.Active("ItemFrame"));
         Assert.False(Game.Active("KeyIcon"));
+
+        var controller = Game.Find<CharacterController>();
+        foreach (var door in Resources.Doors)
+        {
+            var across = door.GetComponent<BoxCollider>().size.x < 1 ? Vector3.right : Vector3.forward;
+            var middle = new Vector3(door.transform.position.x, 1, door.transform.position.z);
+            controller.transform.position = middle - across * 1.5f;
+            for (int i = 0; i < 45; i++) controller.Move(across * 0.07f);
+            Assert.Equal(door.Linked, Vector3.Dot(controller.transform.position - middle, across) > 1);
+        }
+        controller.transform.position = new Vector3(3, 1, 1);
+        controller.Move(new Vector3(-0.5f, 0, -2));
+        Assert.Equal(new Vector3(2.5f, 1, 1), controller.transform.position);
 
         var path = Game.Find<Seeker>().StartPath(new Vector3(0.75f, 0.3f, 0.75f), new Vector3(11.25f, 0.3f, 11.25f));
         Assert.Equal(new Vector3(11.25f, 0.3f, 11.25f), path.vectorPath.Last());

@@ -9,6 +9,8 @@ public class PlayingTests
     [Fact]
     public void TapsPickUpWhatIsInReach()
     {
+        // A known spread: in some, a heal stands beside the stalker, who kills a player stepping up to it.
+        Random.InitState(1);
         Game.Level();
         var keys = Object.FindObjectsOfType<KeyScript>();
         Game.TapFrom(keys[0].transform.position, 3f);

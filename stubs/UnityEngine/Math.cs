@@ -41,6 +41,8 @@ namespace UnityEngine
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
+        public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Num.Vector3.Min(a.N, b.N));
+        public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Num.Vector3.Max(a.N, b.N));
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
@@ -141,10 +143,10 @@ namespace UnityEngine
         public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
     }
 
-    /// <summary>Seedable; the int Range excludes the top, the float Range includes it.</summary>
+    /// <summary>Seeded anew on each start, or by InitState; the int Range excludes the top, the float Range includes it.</summary>
     public static class Random
     {
-        static System.Random _rnd = new System.Random(1);
+        static System.Random _rnd = new System.Random();
         public static void InitState(int seed) { _rnd = new System.Random(seed); }
         public static float value => (float)_rnd.NextDouble();
         public static int Range(int min, int max) => max <= min ? min : _rnd.Next(min, max);

@@ -139,7 +139,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>An upright box of the controller's radius and height; moving it sends OnTriggerEnter to triggers it enters.</summary>
+    /// <summary>An upright box of the controller's radius and height; moving it stops at solid colliders and sends OnTriggerEnter to triggers it enters.</summary>
     public class CharacterController : Collider
     {
         public Vector3 center;
@@ -170,19 +170,24 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>One axis at a time, each left out if it would enter a solid collider of another object, so the controller slides along it.</summary>
         public void Move(Vector3 motion)
         {
-            var triggers = Physics.Colliders().Where(c => c.isTrigger && c != this).ToList();
-            var before = triggers.Where(Overlaps).ToList();
-            transform.position += motion;
-            foreach (var t in triggers.Where(t => !before.Contains(t) && Overlaps(t)))
+            var others = Physics.Colliders().Where(c => c.gameObject != gameObject).ToList();
+            var before = others.Where(c => Overlaps(c, Vector3.zero)).ToList();
+            var solids = others.Where(c => !c.isTrigger && !before.Contains(c)).ToList();
+            foreach (var step in new[] { new Vector3(motion.x, 0, 0), new Vector3(0, motion.y, 0), new Vector3(0, 0, motion.z) })
+                if (!solids.Any(c => Overlaps(c, step))) transform.position += step;
+            foreach (var t in others.Where(t => t.isTrigger && !before.Contains(t) && Overlaps(t, Vector3.zero)))
                 foreach (var b in t.gameObject.components.OfType<Behaviour>().ToList())
                     if (b.enabled && b.gameObject.activeInHierarchy) Host.Send(b, "OnTriggerEnter", this);
         }
 
-        bool Overlaps(Collider other)
+        /// <summary>Whether the box, swept along the step, meets the other's.</summary>
+        bool Overlaps(Collider other, Vector3 step)
         {
             var (a0, a1) = Bounds;
+            (a0, a1) = (Vector3.Min(a0, a0 + step), Vector3.Max(a1, a1 + step));
             var (b0, b1) = other.Bounds;
             return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
         }
