@@ -27,10 +27,24 @@ public class StalkerTests
         Assert.True(slender.bKilling);
         Assert.True(slender.NoiseSprite.enabled);
         Assert.True(player.GetComponent<PlayerMovementController>().bRun);
+        var scales = new List<float>();
+        for (int i = 0; i < 150; i++) { Host.Frame(); scales.Add(Time.timeScale); }
+        Assert.Contains(scales.Skip(scales.IndexOf(scales.Min())), s => s > 0.2f && s < 0.95f);
         Game.Do("wait 6");
         Assert.True(Game.Active("LoseScreen"));
         Assert.Equal("He caught you.", Game.Label("DeathCause"));
         Assert.Equal(1f, Time.timeScale);
+
+        // Behind a wall and out of sight, close by but with no clear line to the player, it does not kill.
+        Game.Level();
+        slender = Game.Find<SlenderAI>();
+        slender.MovementDeltaTime = 1000f;
+        player = Game.Find<PlayerScript>();
+        player.transform.position = new Vector3(1, 1, 5.3f);
+        player.transform.rotation = Quaternion.Euler(0, 180, 0);
+        slender.transform.position = new Vector3(1, 0.3f, 6.6f);
+        Game.Do("wait 6");
+        Assert.False(slender.bKilling);
     }
 
     [Fact]
@@ -61,6 +75,7 @@ public class ScareTests
         Game.Do("wait 5.5", "drag 200 200 200 400 0.4");
         Assert.Equal(0, scare.Times);
         Assert.Contains(Screen(), l => l.StartsWith("moving FallingBox"));
+        Assert.Equal(scare.Velocity, box.GetComponent<Rigidbody>().velocity);
         var fallen = box.transform.position;
         Game.Do("wait 1");
         Assert.True(box.transform.position.y < fallen.y - 2);
@@ -68,12 +83,22 @@ public class ScareTests
         box.GetComponent<Rigidbody>().velocity = Vector3.zero;
         Game.Do("drag 200 400 200 200 1", "drag 200 200 200 400 1");
         Assert.Equal(Vector3.zero, box.GetComponent<Rigidbody>().velocity);
+        // With a delay the box still falls once.
+        scare.Times = 1;
+        scare.CustomDelay = 0.3f;
+        box.transform.position = new Vector3(3, 2.5f, 5);
+        Game.Do("drag 200 400 200 200 1", "drag 200 200 200 400 1");
+        Assert.Equal(scare.Velocity, box.GetComponent<Rigidbody>().velocity);
 
         var player = Game.Find<PlayerScript>().transform;
         player.position = new Vector3(8, 1, 3.4f);
         player.rotation = Quaternion.identity;
         Game.Do("drag 200 400 200 200 0.3");
         Assert.Contains("animating Mannequin", Screen());
+
+        // The ghost is set up in seven runs of ten; in the rest its trigger is off.
+        var ghosts = Enumerable.Range(1, 10).Count(seed => { Random.InitState(seed); Game.Level(); return Game.Active("GhostScare"); });
+        Assert.InRange(ghosts, 1, 9);
     }
 
     static List<string> Screen()

@@ -90,6 +90,9 @@ public class PlayingTests
         Assert.InRange(Player.transform.eulerAngles.y, 40f, 46f);
         Game.Do("drag 1000 300 1000 250 0.1");
         Assert.InRange(Game.Named("PlayerCamera").transform.localEulerAngles.x, 20f, 23f);
+        Player.GetComponent<PlayerMovementController>().ViewAngle = 45f;
+        Game.Do("drag 1000 250 1000 50 0.1");
+        Assert.InRange(Game.Named("PlayerCamera").transform.localEulerAngles.x, 44.9f, 45.1f);
     }
 
     [Fact]

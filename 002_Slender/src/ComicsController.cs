@@ -143,7 +143,7 @@ public class ComicsController : MonoBehaviour
         BlackScreen.Play();
         StartCoroutine(_SkipComics());
         // Fades the narration by 0.04 per frame, about 25 frames from full volume.
-        StartCoroutine(OffSound(FindObjectOfType<Comic1ScreenController>().AS, 0.04f));
+        StartCoroutine(OffSound(Screens[0].AS, 0.04f));
     }
 
     public IEnumerator _SkipComics()

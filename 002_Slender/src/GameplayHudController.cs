@@ -89,7 +89,7 @@ public class GameplayHudController : MonoBehaviour
         while (Time.time - start_time < time)
         {
             KeyCountLabel.text = text;
-            KeysLabel.ProcessText();
+            KeyCountLabel.ProcessText();
             yield return null;
         }
 

@@ -69,7 +69,7 @@ public class NetworkRequestHelper : MonoBehaviour {
             Debug.Log(www.error);
             // On error the error text goes to the same callback as a success body, so callers
             // cannot tell them apart by type.
-            onComplete(www.error);
+            if (onComplete != null) onComplete(www.error);
         }
         else if (onComplete != null) {
             // Strips every byte order mark character, not only a leading one, so JSON parsers do
@@ -95,8 +95,7 @@ public class NetworkRequestHelper : MonoBehaviour {
         }
 
         if(!string.IsNullOrEmpty(www.error)){
-            // Unlike the success branch this does not check onComplete for null.
-            onComplete(false, www.error);
+            if (onComplete != null) onComplete(false, www.error);
         }
         else if (onComplete != null) {
             var result = www.text.Replace('\uFEFF'.ToString(), string.Empty);

@@ -164,9 +164,9 @@ public class PlayerMovementController : MonoBehaviour
 
             // ограничения на вращение по оси камеры
             if (X > ViewAngle && X < 180f)
-                X = 60f;
+                X = ViewAngle;
             if (X >= 180f && X < 360f - ViewAngle)
-                X = 300f;
+                X = 360f - ViewAngle;
 
             // непосредственное вращение
             PlayerCam.localRotation = Quaternion.Euler(X,0f,0f); // поворот оси камеры по оси x

@@ -121,6 +121,7 @@ public class PlayerScript : MonoBehaviour
                         AudioTime = AS2.timeSamples;
                         AS2.Stop();
                     }
+                    if (AI.bKilling || Hp < 1) yield break;
                 }
                 else
                 {

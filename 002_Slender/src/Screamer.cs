@@ -108,7 +108,7 @@ public class Screamer: MonoBehaviour {
 				if (HeadRndr && BodyRndr) {
 					ExtraPhrases = true;
 					SecondAS = HeadRndr.GetComponent<AudioSource>();
-					if (UnityEngine.Random.Range(0f, 1f) < 70f && HeadRndr.GetComponent<Ghost>()) {
+					if (UnityEngine.Random.Range(0f, 1f) < 0.7f && HeadRndr.GetComponent<Ghost>()) {
 						HeadRndr.GetComponent<Ghost>().enabled = false;
 						BodyRndr.Stop();
 						HeadRndr.Stop();
@@ -217,8 +217,8 @@ public class Screamer: MonoBehaviour {
 			}
 			// The scare and the custom audio are ordered by which of the two delays is larger.
 			// When CustomAudioDelay is the larger one, the scare fires in the last branch below,
-			// after the audio.
-			if (CustomDelay - CustomAudioDelay >= 0) {				
+			// after the audio; exactly one of the three branches fires it.
+			if (CustomDelay - CustomAudioDelay == 0) {				
 				ScreamSwitch();				
 				yield return new WaitForSeconds(CustomDelay);
 			}	
@@ -234,7 +234,7 @@ public class Screamer: MonoBehaviour {
 				if(SecondAS != null && !SecondAS.isPlaying)	SoundManager.PlaySFX(SecondAS, CustomAudio);
 				else SoundManager.PlaySFX(AS, CustomAudio);
 			}
-			if (CustomDelay - CustomAudioDelay < 0 || CustomAudioDelay == 0 && CustomDelay == 0) {
+			if (CustomDelay - CustomAudioDelay < 0) {
 				ScreamSwitch();
 			}
  

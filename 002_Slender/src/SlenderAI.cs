@@ -266,7 +266,9 @@ public sealed class SlenderAI : MonoBehaviour {
 			if (closestPoint != null) {
 				_lastClosest = closestPoint;
 				var path = _pathSeeker.StartPath(_cachedTransform.position, closestPoint.CachedTransform.position);
-				yield return path.WaitForPath();
+				// Update steps this enumerator by hand, so the wait is stepped here too.
+				var wait = path.WaitForPath();
+				while (wait.MoveNext()) yield return wait.Current;
 				_readyPath = path;
 			}
 		}
@@ -274,24 +276,23 @@ public sealed class SlenderAI : MonoBehaviour {
 	#endregion //SlowScriptsEnumerator
 
 	private IEnumerator NoiseController() {
-		var RCast = false;
-
-		var target = _player.CachedTransform.position;
-		// Line of sight is sampled once, before the loop, so RCast keeps that first value for the
-		// whole chase.
-		var dir = (target - _cachedTransform.position + new Vector3(0, 0.5f, 0)).normalized;
-		var ray = new Ray(_cachedTransform.position + new Vector3(0, 0.5f, 0), dir);
-		RaycastHit hit;
-		Physics.Raycast(ray, out hit, PlayerCamera.farClipPlane, pLayerMask);
-		Debug.DrawLine(_cachedTransform.position + new Vector3(0, 0.5f, 0), hit.point, Color.blue);
-		if (hit.collider != null)
-			RCast = hit.collider.tag == "Player";
-
 		var eyecontactvalue = 0f;
 		var endpathnoisevalue = 0f;
 		SoundManager.PlaySFX(NoiseAS, SoundManager.LoadFromGroup("Noise"), true, 0f, 0f);
 		SoundManagerTools.make2D(ref NoiseAS);
 		while (!_killing) {
+			var RCast = false;
+
+			var target = _player.CachedTransform.position;
+			// Line of sight is sampled every frame, so RCast follows the player in and out of it.
+			var dir = (target - _cachedTransform.position + new Vector3(0, 0.5f, 0)).normalized;
+			var ray = new Ray(_cachedTransform.position + new Vector3(0, 0.5f, 0), dir);
+			RaycastHit hit;
+			Physics.Raycast(ray, out hit, PlayerCamera.farClipPlane, pLayerMask);
+			Debug.DrawLine(_cachedTransform.position + new Vector3(0, 0.5f, 0), hit.point, Color.blue);
+			if (hit.collider != null)
+				RCast = hit.collider.tag == "Player";
+
 			if(_readyPath != null) {
 				// The creature's own breathing is audible only when the path has at most five
 				// nodes.
@@ -539,10 +540,10 @@ public sealed class SlenderAI : MonoBehaviour {
 			Time.timeScale = Mathf.Lerp(1f, 0.15f, t);
 			yield return null;
 		}
-		StartTime = Time.realtimeSinceStartup;
 		yield return new WaitForSeconds(0.25f);
-		// t still holds its end value from the first loop, so this loop body is skipped and the
-		// scale jumps to 1.
+		// The restore ramp starts afresh after the hold and eases back over the same 0.15 s.
+		StartTime = Time.realtimeSinceStartup;
+		t = 0f;
 		while(t < 0.93f) {
 			t = (Time.realtimeSinceStartup - StartTime)/0.15f;
 			Time.timeScale = Mathf.Lerp(0.15f, 1f, t);

@@ -45,7 +45,7 @@ public class TranslationManager : MonoBehaviour
             return "Err:NotInitialized";
         }
         // A node matches if any of its attributes equals the key; only the first match is used.
-        var nodes = _translationXml.DocumentElement.ChildNodes.Cast<XmlNode>().SelectMany(node => node.Attributes.Cast<XmlAttribute>(), (node, attr) => new { node, attr }).Where(a => a.attr.Value == parameter).Select(a => a.node).ToArray();
+        var nodes = _translationXml.DocumentElement.ChildNodes.OfType<XmlElement>().SelectMany(node => node.Attributes.Cast<XmlAttribute>(), (node, attr) => new { node, attr }).Where(a => a.attr.Value == parameter).Select(a => a.node).ToArray();
         if(nodes.Length==0){
             if (ShowErrors)
             {
@@ -56,7 +56,7 @@ public class TranslationManager : MonoBehaviour
         // Within that node, picks a child whose any attribute equals the language name, such as
         // "Russian".
         var translations =
-            nodes[0].ChildNodes.Cast<XmlNode>()
+            nodes[0].ChildNodes.OfType<XmlElement>()
                 .SelectMany(node => node.Attributes.Cast<XmlAttribute>(), (node, attr) => new {node, attr})
                 .Where(a => a.attr.Value == _language.ToString())
                 .Select(a => a.node).ToArray();
@@ -68,7 +68,7 @@ public class TranslationManager : MonoBehaviour
             }
             // Falls back to the "English" child when the current language has no entry.
             translations =
-            nodes[0].ChildNodes.Cast<XmlNode>()
+            nodes[0].ChildNodes.OfType<XmlElement>()
                 .SelectMany(node => node.Attributes.Cast<XmlAttribute>(), (node, attr) => new {node, attr})
                 .Where(a => a.attr.Value == "English")
                 .Select(a => a.node).ToArray();
