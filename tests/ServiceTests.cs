@@ -32,7 +32,7 @@ public class TranslationTests
         Assert.Equal("Err:NoTranslationFound", Translate(table, "bye"));
         Assert.Equal("Err:NoTranslationFound", Translate(table, "empty"));
 
-        var initialized = typeof(TranslationManager).GetField("_initialzied", BindingFlags.NonPublic | BindingFlags.Static);
+        var initialized = typeof(TranslationManager).GetField("_initialized", BindingFlags.NonPublic | BindingFlags.Static);
         initialized.SetValue(null, false);
         Assert.Equal("Err:NotInitialized", TranslationManager.Instance.GetTranslation("hello"));
         initialized.SetValue(null, true);

@@ -23,18 +23,18 @@ public class AdvertismentButton : MonoBehaviour
     /// </summary>
     void Start ()
 	{
-	    var religionParent = Application.platform.ToString();
-	    if (religionParent == "Android" || religionParent == "OSXEditor" || religionParent == "WindowsEditor")
+	    var platform = Application.platform.ToString();
+	    if (platform == "Android" || platform == "OSXEditor" || platform == "WindowsEditor")
 	    {
 	        AdvURL = AndroidAdvURL;
 	    }
 
-	    else if (religionParent == "IPhonePlayer")
+	    else if (platform == "IPhonePlayer")
 	    {
 	        
 	            AdvURL = AppleAdvURL;
 	    }
-	    else if (religionParent == "WindowsPlayer")
+	    else if (platform == "WindowsPlayer")
 	    {
 
 	        AdvURL = WinAdvURL;

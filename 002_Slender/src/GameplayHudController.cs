@@ -75,9 +75,9 @@ public class GameplayHudController : MonoBehaviour
 
     private string get_key_count_text()
     {
-        var item = TranslationManager.Instance.GetTranslation("GUI_FoundKeyCount");
+        var format = TranslationManager.Instance.GetTranslation("GUI_FoundKeyCount");
         var keyCount = " " + _player.Keys;
-        return string.Format (item, keyCount);
+        return string.Format (format, keyCount);
     }
 
     IEnumerator key_text_show_co(float time)

@@ -103,14 +103,14 @@ public class PlayerMovementController : MonoBehaviour
                     // The string lookup only gates the call; the pick-up itself runs through
                     // whichever of the three item scripts the object carries.
                     if (hit.collider.gameObject.GetComponent("PickableItem") != null) {
-                        HealScript tempScript = hit.collider.gameObject.GetComponent<HealScript>();
-                        if (tempScript != null) tempScript.OnMouseUpAsButton();
+                        HealScript heal = hit.collider.gameObject.GetComponent<HealScript>();
+                        if (heal != null) heal.OnMouseUpAsButton();
 
-                        KeyScript tempScript2 = hit.collider.gameObject.GetComponent<KeyScript>();
-                        if (tempScript2 != null) tempScript2.OnMouseUpAsButton();
+                        KeyScript key = hit.collider.gameObject.GetComponent<KeyScript>();
+                        if (key != null) key.OnMouseUpAsButton();
 
-                        CollectItemScript tempScript3 = hit.collider.gameObject.GetComponent<CollectItemScript>();
-                        if (tempScript3 != null) tempScript3.OnMouseUpAsButton();
+                        CollectItemScript collectItem = hit.collider.gameObject.GetComponent<CollectItemScript>();
+                        if (collectItem != null) collectItem.OnMouseUpAsButton();
                     }
                 }  
             }
@@ -132,11 +132,11 @@ public class PlayerMovementController : MonoBehaviour
         MovePlayer();
     
         // вращение головы игрока при смещении правого пальца по экрану
-        Vertet();
+        RotateHead();
     }
 
     // вращение головы игрока при смещении правого пальца по экрану
-    private void Vertet()
+    private void RotateHead()
     {
         // если в данный момент есть палец на правой части экрана
         if (_rightId != null)

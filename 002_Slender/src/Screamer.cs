@@ -145,9 +145,9 @@ public class Screamer: MonoBehaviour {
 		}
 		// Child systems that are inactive are turned on first, because Play has no visible effect
 		// on an inactive object.
-		if (ChildPS != null && ChildPS.Length > 0) foreach (var i in ChildPS) {
-			if (i != null && !i.gameObject.activeInHierarchy) i.gameObject.SetActive(true);
-			if (i != null) i.Play();
+		if (ChildPS != null && ChildPS.Length > 0) foreach (var ps in ChildPS) {
+			if (ps != null && !ps.gameObject.activeInHierarchy) ps.gameObject.SetActive(true);
+			if (ps != null) ps.Play();
 		}
 	}
 
@@ -158,12 +158,12 @@ public class Screamer: MonoBehaviour {
 		if(RaycastPoints.Count > 0)
 		{
 			foreach(Transform obj in RaycastPoints) {
-				Vector3 screenPoint = obj.position;
+				Vector3 point = obj.position;
 				Vector3 start = Player.CachedTransform.position;
 				// The ray is cast from the point toward the player. The point counts as seen only
 				// if the first collider it hits on pLayerMask is tagged Player.
-				Vector3 direction = (start - screenPoint).normalized;
-				Ray ray = new Ray (screenPoint, direction);
+				Vector3 direction = (start - point).normalized;
+				Ray ray = new Ray (point, direction);
 				RaycastHit hitInfo;
 				Physics.Raycast (ray, out hitInfo, _camera.farClipPlane, pLayerMask);
 				if(hitInfo.collider == null) continue;
@@ -185,17 +185,17 @@ public class Screamer: MonoBehaviour {
 		{
 				return ArePointsInCamera();
 		}
-		Vector3 screenPoint = Target != null ? TargetTransform.position : HeadRndr.transform.position;
+		Vector3 point = Target != null ? TargetTransform.position : HeadRndr.transform.position;
 		Plane[] planes = GeometryUtility.CalculateFrustumPlanes (_camera);
 		// GetSide is false outside a frustum plane, so any failed plane means the target is off
 		// screen.
 		foreach(var plane in planes) {
-			if(plane.GetSide(screenPoint) == false)
+			if(plane.GetSide(point) == false)
 				return false;
 		}
 		Vector3 start = Player.CachedTransform.position;
-		Vector3 direction = (start - screenPoint).normalized;
-		Ray ray = new Ray (screenPoint, direction);
+		Vector3 direction = (start - point).normalized;
+		Ray ray = new Ray (point, direction);
 		RaycastHit hitInfo;
 		Physics.Raycast (ray, out hitInfo, _camera.farClipPlane, pLayerMask);
 		if(hitInfo.collider == null) return false;

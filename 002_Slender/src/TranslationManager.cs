@@ -20,14 +20,14 @@ public class TranslationManager : MonoBehaviour
     public bool ShowErrors = false;
     public TextAsset XmlFile;
     private static SystemLanguage _language;
-    private static bool _initialzied;
+    private static bool _initialized;
     private static XmlDocument _translationXml;
 
     public SystemLanguage language { get { return _language; } }
 
     public static bool Initialized
     {
-        get { return _initialzied; }
+        get { return _initialized; }
     }
 
     /// <summary>
@@ -36,7 +36,7 @@ public class TranslationManager : MonoBehaviour
     /// </summary>
     public string GetTranslation(string parameter)
     {
-        if (!_initialzied)
+        if (!_initialized)
         {
             if (ShowErrors)
             {
@@ -92,7 +92,7 @@ public class TranslationManager : MonoBehaviour
 
         _translationXml = new XmlDocument();
         _translationXml.LoadXml(XmlFile.text);
-        _initialzied = true;
+        _initialized = true;
         Debug.Log("Translation initialized. Debug: "+DebugTranslation + ". Language: "+_language);
     }
 

@@ -10,9 +10,9 @@ public class UrlButton : MonoBehaviour
     /// </summary>
     public void OpenBrowser()
     {
-        foreach (var VARIABLE in Url)
+        foreach (var url in Url)
         {
-            Application.OpenURL (VARIABLE);
+            Application.OpenURL (url);
         }
     }
 }
