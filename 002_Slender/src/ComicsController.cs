@@ -50,10 +50,6 @@ public class ComicsController : MonoBehaviour
         StartCoroutine(LoadMenu());
         StartCoroutine(CheckLoadProgress());
         SwitchScreens();
-        if (Application.isEditor)
-        {
-            _billingReady = true;
-        }
     }
 
     /// <summary>

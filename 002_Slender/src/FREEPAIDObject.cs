@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class FREEPAIDObject : MonoBehaviour
 {
-	public FREEPAIDObject.FREEPAID AppearIn;
+	public FREEPAID AppearIn;
 	
 	/// <summary>
 	/// FREEOnly objects are always disabled, so this build behaves as the paid version.

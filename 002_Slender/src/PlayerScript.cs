@@ -274,7 +274,7 @@ public class PlayerScript : MonoBehaviour
             WhiteScreen.gameObject.SetActive(true);
             Camera.main.GetComponent<Animation>().Play();
 
-            Color newColor = new Color(1f * 0.5f, 0f, 0f, 0f);
+            Color newColor = new Color(0.5f, 0f, 0f, 0f);
             WhiteScreen.color = newColor;
             WhiteScreenAlpha.alpha = 0f;
             SoundManager.PlaySFX(AS, "breath_screamer2");
@@ -315,7 +315,7 @@ public class PlayerScript : MonoBehaviour
 
         while (Time.timeSinceLevelLoad - StartTime < 1f)
         {
-            float t = Time.timeSinceLevelLoad - StartTime / 1f;
+            float t = (Time.timeSinceLevelLoad - StartTime) / 1f;
             WhiteScreenAlpha.alpha = t;
             WhiteScreen.color = new Color(0f, 0f, 0f, t);
             yield return null;
@@ -337,7 +337,7 @@ public class PlayerScript : MonoBehaviour
         SoundManager.StopMusic();
 
         AI.NoiseSprite.enabled = false;
-        // Speed 0 passed to AI.OffSound.
+        // No delay: the noise starts fading at once.
         StartCoroutine(AI.OffSound(AI.NoiseAS, 0f));
         GetComponent<PlayerMovementController>().enabled = false;
         Camera.main.gameObject.SetActive(false);
@@ -430,7 +430,7 @@ public class PlayerScript : MonoBehaviour
 
         while (Time.timeSinceLevelLoad - StartTime < 1f)
         {
-            float t = Time.timeSinceLevelLoad - StartTime / 1f;
+            float t = (Time.timeSinceLevelLoad - StartTime) / 1f;
             WhiteScreenAlpha.alpha = t;
             WhiteScreen.color = new Color(0f, 0f, 0f, t);
             yield return null;
@@ -452,7 +452,7 @@ public class PlayerScript : MonoBehaviour
 
         // Range(0, 11) yields 0 to 10, so the rate prompt shows 7 times in 11. On a loss it is 7
         // in 10.
-        if (UnityEngine.Random.Range(0, 11) < 7 && !SaveManager.Rated)
+        if (Random.Range(0, 11) < 7 && !SaveManager.Rated)
             MainMenuControl.Instance.RateGo.SetActive(true);
 
         SaveManager.AddItem(GetCollectItem);
@@ -471,7 +471,7 @@ public class PlayerScript : MonoBehaviour
 
         LoseScreenController.Instance.SetParams(GetCollectItem, cause, true);
 
-        if (UnityEngine.Random.Range(0, 10) < 7 && !SaveManager.Rated)
+        if (Random.Range(0, 10) < 7 && !SaveManager.Rated)
             MainMenuControl.Instance.RateGo.SetActive(true);
     }
 

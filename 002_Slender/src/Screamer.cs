@@ -108,7 +108,7 @@ public class Screamer: MonoBehaviour {
 				if (HeadRndr && BodyRndr) {
 					ExtraPhrases = true;
 					SecondAS = HeadRndr.GetComponent<AudioSource>();
-					if (UnityEngine.Random.Range(0f, 1f) < 0.7f && HeadRndr.GetComponent<Ghost>()) {
+					if (Random.Range(0f, 1f) < 0.7f && HeadRndr.GetComponent<Ghost>()) {
 						HeadRndr.GetComponent<Ghost>().enabled = false;
 						BodyRndr.Stop();
 						HeadRndr.Stop();
@@ -222,15 +222,12 @@ public class Screamer: MonoBehaviour {
 				ScreamSwitch();				
 				yield return new WaitForSeconds(CustomDelay);
 			}	
-			float Delay = 0f;
 			if (CustomDelay - CustomAudioDelay > 0) {
 				ScreamSwitch();
 				yield return new WaitForSeconds(CustomDelay - CustomAudioDelay);
 			}
 			if (CustomAudio && Type != EScreamerType.Ghost) {
-				Delay = CustomAudioDelay;
-				if(SecondAS != null) Delay = CustomAudioDelay;
-				yield return new WaitForSeconds(Delay);
+				yield return new WaitForSeconds(CustomAudioDelay);
 				if(SecondAS != null && !SecondAS.isPlaying)	SoundManager.PlaySFX(SecondAS, CustomAudio);
 				else SoundManager.PlaySFX(AS, CustomAudio);
 			}
@@ -394,7 +391,7 @@ public class Screamer: MonoBehaviour {
 				float t = (Time.timeSinceLevelLoad - startTime) / (endTime - startTime); //get procentage of time
 				// On alternate frames a small random offset is taken, then its negative, so the
 				// player's controller jitters and comes back to roughly where it started.
-				randPos = Iterator?new Vector3(Random.Range(-0.02f, 0f), Random.Range(-0.02f, 0.02f), 0f):Vector3.zero - randPos;
+				randPos = Iterator?new Vector3(Random.Range(-0.02f, 0f), Random.Range(-0.02f, 0.02f), 0f):-randPos;
 				TargetTransform.position = Vector3.Lerp(StartPos, CameraTransform.position, t); //lerp position
 				Color newcolor = new Color(1f, 1f, 1f, Mathf.Lerp(startAlpha, 0f, t)); //lerp alpha channel(fade out sprite)
 				HeadRndr.startColor = newcolor; //set color HeadRndr

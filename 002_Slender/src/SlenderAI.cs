@@ -140,7 +140,7 @@ public sealed class SlenderAI : MonoBehaviour {
 			_moveEnumerator.MoveNext();
 
 		var vector = (_player.CachedTransform.position - _cachedTransform.position).normalized;
-		var localrot = Quaternion.LookRotation(vector, new Vector3(0, 1, 0));
+		var localrot = Quaternion.LookRotation(vector, Vector3.up);
 		// Only the yaw of the look rotation is kept so the body stays upright when the player is
 		// above or below.
 		_cachedTransform.rotation = Quaternion.Euler(0f, localrot.eulerAngles.y, 0f);
@@ -372,7 +372,7 @@ public sealed class SlenderAI : MonoBehaviour {
 		LastAvatarTime = Time.timeSinceLevelLoad;
 		
 		var plAvDir = (_player.CachedTransform.position - Avatars[i].transform.position).normalized;
-		var localrot = Quaternion.LookRotation(plAvDir, new Vector3(0, 1, 0));
+		var localrot = Quaternion.LookRotation(plAvDir, Vector3.up);
 		Avatars[i].transform.rotation = Quaternion.Euler(0f, localrot.eulerAngles.y, 0f);
 		Avatar.SetActive(false);
 		Avatars[i].SetActive(true);
@@ -385,8 +385,6 @@ public sealed class SlenderAI : MonoBehaviour {
 		Avatar.SetActive(true);
 		
 		IsAvatarAppearing = false;
-		
-		yield break;
 	}
 	private IEnumerator Death() {
 		// Guards against a second start, since the noise loop may call Death again before its next
@@ -443,15 +441,13 @@ public sealed class SlenderAI : MonoBehaviour {
 			DeathMeshes[2].enabled = false;
 			DeathMeshes[3].enabled = true;
 
-			var newC = new Color(1f, 1f, 1f, 0.3f);
-			NoiseSprite.color = newC;
+			NoiseSprite.color = new Color(1f, 1f, 1f, 0.3f);
 			NoiseAS.Play();
 			yield return null;
 			yield return null;
 			yield return null;
 			yield return null;
-			newC = new Color(1f, 1f, 1f, 0f);
-			NoiseSprite.color = newC;
+			NoiseSprite.color = new Color(1f, 1f, 1f, 0f);
 			NoiseAS.Stop();
 		}
 	}
@@ -463,8 +459,7 @@ public sealed class SlenderAI : MonoBehaviour {
 		SoundManager.PlaySFX(TrapAS, SoundManager.LoadFromGroup("Trap"));
 		SoundManager.PlaySFX(SlenderBreathAS, SoundManager.Load("DeathScene"));
 		WhiteScreen.gameObject.SetActive(true);
-		var newColor = new Color(0.5f, 0f, 0f, 0f);
-		WhiteScreen.color = newColor;
+		WhiteScreen.color = new Color(0.5f, 0f, 0f, 0f);
 		WhiteScreenAlpha.alpha = 0f;
 		CameraTr.position = StartPos;
 		CameraTr.rotation = StartRot;

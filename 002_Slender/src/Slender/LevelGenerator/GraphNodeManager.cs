@@ -17,12 +17,12 @@ namespace Slender.LevelGenerator
         [HideInInspector]
         public int MaxDoorCount;
         public int edgesToRemove = -1;
-        public System.Collections.Generic.List<GraphEdge> EdgesList = null;
+        public List<GraphEdge> EdgesList = null;
         public event System.Action onRandomGraphGenerated;
 
         private void BuildEdgesList()
         {
-            EdgesList = new System.Collections.Generic.List<GraphEdge>();
+            EdgesList = new List<GraphEdge>();
 
             var graphNodes = FindObjectsOfType<GraphNode>().ToList();
             foreach (var graphNode in graphNodes)
@@ -117,8 +117,8 @@ namespace Slender.LevelGenerator
         {
             var nodes = FindObjectsOfType<GraphNode>().ToList();
 
-            System.Collections.Generic.List<GraphNode> nodesToChecked = new System.Collections.Generic.List<GraphNode>();
-            System.Collections.Generic.List<GraphNode> nodesToCount = new System.Collections.Generic.List<GraphNode>();
+            List<GraphNode> nodesToChecked = new List<GraphNode>();
+            List<GraphNode> nodesToCount = new List<GraphNode>();
 
             var nodesBuff = nodes;
 
@@ -169,7 +169,7 @@ namespace Slender.LevelGenerator
         /// Fisher-Yates shuffle; each new System.Random is seeded from the clock, so calls made
         /// very close together can give the same order.
         /// </summary>
-        public static void Shuffle<T>(ref System.Collections.Generic.List<T> list)
+        public static void Shuffle<T>(ref List<T> list)
         {
             System.Random rnd = new System.Random();
             var n = list.Count;
