@@ -189,11 +189,11 @@ public sealed class SlenderAI : MonoBehaviour {
 		
 		var targetPosition = _player.CachedTransform.position;
 		var dir = (targetPosition - position).normalized;
-		var RayOr = new Ray(position, dir);
+		var ray = new Ray(position, dir);
 
 		RaycastHit pHit;
 		
-		Physics.Raycast(RayOr, out pHit, PlayerCamera.farClipPlane, pLayerMask);
+		Physics.Raycast(ray, out pHit, PlayerCamera.farClipPlane, pLayerMask);
 		Debug.DrawLine(position, pHit.point, Color.blue);
 		// A miss leaves pHit at its default with a null collider, which counts as not visible.
 		if(pHit.collider == null) return false;

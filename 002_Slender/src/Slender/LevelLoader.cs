@@ -40,8 +40,7 @@ namespace Slender
 
         IEnumerator LoadLevel(string level)
         {
-            AsyncOperation async = Application.LoadLevelAsync(Level);
-            yield return async;
+            yield return Application.LoadLevelAsync(Level);
         }
 
         void SetFinished(bool ad_shown)

@@ -27,8 +27,7 @@ namespace Slender.LevelGenerator
             var graphNodes = FindObjectsOfType<GraphNode>().ToList();
             foreach (var graphNode in graphNodes)
             {
-                var node1 = graphNode;
-                if (node1 != null)
+                if (graphNode != null)
                 {
                     var linkedNodes = graphNode.LinkedNodes;
                     if (linkedNodes != null)
@@ -40,8 +39,8 @@ namespace Slender.LevelGenerator
                                 // An edge counts as a duplicate in either direction, so a link
                                 // listed on both nodes yields one edge, not two.
                                 return EdgesList.FirstOrDefault(edge =>
-                                    (edge.Vertice1 == node1 && edge.Vertice2 == linkedNode) ||
-                                    (edge.Vertice1 == linkedNode && edge.Vertice2 == node1)) == null;
+                                    (edge.Vertice1 == graphNode && edge.Vertice2 == linkedNode) ||
+                                    (edge.Vertice1 == linkedNode && edge.Vertice2 == graphNode)) == null;
                             }
 
                             return false;
@@ -120,12 +119,10 @@ namespace Slender.LevelGenerator
             List<GraphNode> nodesToChecked = new List<GraphNode>();
             List<GraphNode> nodesToCount = new List<GraphNode>();
 
-            var nodesBuff = nodes;
-
-            var node = nodesBuff.FirstOrDefault();
+            var node = nodes.FirstOrDefault();
             // With no nodes the walk starts from null, skips it, and reports connected because
             // nothing is left unvisited.
-            nodesBuff.Remove(node);
+            nodes.Remove(node);
             nodesToChecked.Add(node);
             while (nodesToChecked.Count > 0)
             {
@@ -140,7 +137,7 @@ namespace Slender.LevelGenerator
 
                 List<GraphNode> nodesToDelete = new List<GraphNode>();
 
-                foreach (var graphNode in node.LinkedNodes.Where(graphNode => nodesBuff.Contains(graphNode)))
+                foreach (var graphNode in node.LinkedNodes.Where(graphNode => nodes.Contains(graphNode)))
                 {
                     nodesToDelete.Add(graphNode);
                     nodesToChecked.Add(graphNode);
@@ -148,11 +145,11 @@ namespace Slender.LevelGenerator
 
                 foreach (var graphNode in nodesToDelete)
                 {
-                    nodesBuff.Remove(graphNode);
+                    nodes.Remove(graphNode);
                 }
             }
 
-            return nodesBuff.Count == 0;
+            return nodes.Count == 0;
         }
 
         public void RemoveEmptyFields()
