@@ -156,11 +156,11 @@ public class ComicsController : MonoBehaviour
         _comicsSkipped = true;
     }
 
-    public IEnumerator OffSound(AudioSource AS, float VolumeConsumeInterval)
+    public IEnumerator OffSound(AudioSource AS, float volumeStep)
     {
         while (AS.volume >= 0f)
         {
-            AS.volume -= VolumeConsumeInterval;
+            AS.volume -= volumeStep;
             if (AS.volume <= 0.002f)
             {
                 AS.volume = 0f;

@@ -7,7 +7,7 @@ public class GUIButtonScript : MonoBehaviour {
 
     protected void Start()
     {
-        Main = FindObjectOfType<MainScript>() ?? FindObjectOfType<LvlMainScript>() as MainScript;
+        Main = FindObjectOfType<MainScript>() ?? FindObjectOfType<LvlMainScript>();
     }
 
     public void SetScreen()
