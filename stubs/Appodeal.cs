@@ -23,13 +23,8 @@ namespace AppodealAds.Unity.Api
         static IVideoAdListener _listener;
         static bool _loaded;
 
-        public static string AppKey { get; private set; }
-        public static int AdTypes { get; private set; }
-
         public static void initialize(string appKey, int adTypes)
         {
-            AppKey = appKey;
-            AdTypes = adTypes;
             _loaded = false;
         }
 
