@@ -52,13 +52,7 @@ public class AnimatedAlpha : MonoBehaviour
 {
     public float alpha = 1f;
 
-    void Update()
-    {
-        var w = GetComponent<UIWidget>();
-        if (w) w.alpha = alpha;
-        var p = GetComponent<UIPanel>();
-        if (p) p.alpha = alpha;
-    }
+    void Update() => NGUITools.SetAlpha(gameObject, alpha);
 }
 
 public static class NGUITools
@@ -66,6 +60,15 @@ public static class NGUITools
     public static void SetActive(GameObject go, bool state)
     {
         if (go) go.SetActive(state);
+    }
+
+    /// <summary>Sets the alpha of the widget or panel on the object.</summary>
+    internal static void SetAlpha(GameObject go, float alpha)
+    {
+        var w = go.GetComponent<UIWidget>();
+        if (w) w.alpha = alpha;
+        var p = go.GetComponent<UIPanel>();
+        if (p) p.alpha = alpha;
     }
 }
 
@@ -105,14 +108,7 @@ public class TweenAlpha : UITweener
 {
     public float from, to = 1f;
 
-    protected override void Apply(float factor)
-    {
-        float a = Mathf.Lerp(from, to, factor);
-        var w = GetComponent<UIWidget>();
-        if (w) w.alpha = a;
-        var p = GetComponent<UIPanel>();
-        if (p) p.alpha = a;
-    }
+    protected override void Apply(float factor) => NGUITools.SetAlpha(gameObject, Mathf.Lerp(from, to, factor));
 }
 
 public class TweenColor : UITweener
